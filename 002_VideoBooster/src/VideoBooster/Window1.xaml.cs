@@ -229,8 +229,12 @@ namespace VideoBooster
             PreviousWindowState = this.WindowState;
         }
 
+        // A file given to a second start opens like cmdInputFile at the first start
         public void ApendArgs(string[] args)
-        { }
+        {
+            if (args.Length > 0 && System.IO.File.Exists(args[0]) && ucConvertVideo.stdFileFilter.Contains(System.IO.Path.GetExtension(args[0]).ToLower()))
+                ucConvertVideo.OpenCmdFile(args[0]);
+        }
 
 
         // Activate Function

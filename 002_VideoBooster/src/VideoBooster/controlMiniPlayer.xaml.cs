@@ -132,6 +132,21 @@ namespace VideoBooster
         }
 
         /// <summary>
+        /// Creates the player and its video surface, a PictureBox hosted in borderPlayerVideoDisplay.
+        /// </summary>
+        public void InitMiniPlayer()
+        {
+            picBox = new PictureBox();
+            host = new WindowsFormsHost();
+            host.Child = picBox;
+            borderPlayerVideoDisplay.Child = host;
+            picBoxHwnd = picBox.Handle;
+
+            oPlayer = new HDX4MediaPlayer2Impl();
+            oPlayer.SetVideoWindow(picBoxHwnd);
+        }
+
+        /// <summary>
         /// Create Player Window
         /// </summary>
         private void CreatePlayerWindow()

@@ -109,6 +109,7 @@ namespace VideoBooster
         {
             InitializeComponent();
             mainWindow = System.Windows.Application.Current.MainWindow as Window1;
+            listViewVideoFiles.ItemsSource = new ObservableCollection<VideoFileListData.VideoFileListItem>();
         }
 
         /// <summary>
@@ -1273,14 +1274,20 @@ namespace VideoBooster
 
         private void btnPlayerPlay_Click(object sender, RoutedEventArgs e)
         {
+            ctrlPreviewPlayer.btnPlayerPlay_Click(sender, e);
+            ctrlOriginalPlayer.btnPlayerPlay_Click(sender, e);
         }
 
         private void btnPlayerStop_Click(object sender, RoutedEventArgs e)
         {
+            ctrlPreviewPlayer.btnPlayerStop_Click(sender, e);
+            ctrlOriginalPlayer.btnPlayerStop_Click(sender, e);
         }
 
         private void btnPlayerPause_Click(object sender, RoutedEventArgs e)
         {
+            ctrlPreviewPlayer.btnPlayerPause_Click(sender, e);
+            ctrlOriginalPlayer.btnPlayerPause_Click(sender, e);
         }
 
         /// <summary>
