@@ -225,14 +225,15 @@ namespace VideoBooster
         // Called: every time a layout update is necessary
         private void Window_LayoutUpdated(object sender, EventArgs e)
         {
-            // Save the window state in the PreviousWindowState member
-            PreviousWindowState = this.WindowState;
+            // Save the window state in the PreviousWindowState member, but not while minimized
+            if (this.WindowState != WindowState.Minimized)
+                PreviousWindowState = this.WindowState;
         }
 
         // A file given to a second start opens like cmdInputFile at the first start
         public void ApendArgs(string[] args)
         {
-            if (args.Length > 0 && System.IO.File.Exists(args[0]) && ucConvertVideo.stdFileFilter.Contains(System.IO.Path.GetExtension(args[0]).ToLower()))
+            if (args.Length > 0 && System.IO.File.Exists(args[0]) && System.IO.Path.GetExtension(args[0]) != "" && ucConvertVideo.stdFileFilter.Contains(System.IO.Path.GetExtension(args[0]).ToLower()))
                 ucConvertVideo.OpenCmdFile(args[0]);
         }
 
@@ -242,8 +243,8 @@ namespace VideoBooster
         //          it works with 'System.Windows.Window.Activate' and extends the functionality with showing from minimized
         public bool Activate(bool restoreIfMinimized)
         {
-            // PreviousWindowState is overwritten on every layout pass. Any value other than
-            // Normal, including Minimized after a pass while minimized, restores to Maximized.
+            // PreviousWindowState holds the last state before minimizing: Normal restores to
+            // Normal, Maximized to Maximized.
             if (restoreIfMinimized && this.WindowState == WindowState.Minimized)
                 this.WindowState = (PreviousWindowState == System.Windows.WindowState.Normal ? WindowState.Normal : WindowState.Maximized);
 
@@ -292,9 +293,9 @@ namespace VideoBooster
                     System.IO.FileInfo file = new System.IO.FileInfo(str);
 
                     // The argument is kept only if the file exists and its lower-case extension is
-                    // in stdFileFilter. An invalid path makes FileInfo throw; the catch swallows
-                    // it and cmdInputFile stays null.
-                    if (file.Exists && ucConvertVideo.stdFileFilter.Contains(file.Extension.ToLower()))
+                    // not empty and in stdFileFilter. An invalid path makes FileInfo throw; the
+                    // catch swallows it and cmdInputFile stays null.
+                    if (file.Exists && file.Extension != "" && ucConvertVideo.stdFileFilter.Contains(file.Extension.ToLower()))
                     {
                         cmdInputFile = str;
                     }

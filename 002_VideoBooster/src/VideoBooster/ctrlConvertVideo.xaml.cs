@@ -504,8 +504,8 @@ namespace VideoBooster
             {
                 string sExt = fileInfoItem.Extension;
                 // FileInfo.Extension includes the dot, for example ".mp4", and is matched as a
-                // substring of the filter text.
-                if (stdFileFilter.Contains(sExt.ToLower()))
+                // substring of the filter text. A file without an extension is skipped.
+                if (sExt != "" && stdFileFilter.Contains(sExt.ToLower()))
                 {
                     VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(fileInfoItem.FullName);
                     if (new_photoitem != null)
@@ -652,6 +652,8 @@ namespace VideoBooster
                 return;
 
             mainWindow.EnableMenuItems(true);
+            // A new file starts without the cut of the file before
+            btnResetCut_Click(null, null);
             EnhancePreview(true);
         }
 
