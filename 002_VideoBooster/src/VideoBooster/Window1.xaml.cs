@@ -233,7 +233,7 @@ namespace VideoBooster
         // A file given to a second start opens like cmdInputFile at the first start
         public void ApendArgs(string[] args)
         {
-            if (args.Length > 0 && System.IO.File.Exists(args[0]) && System.IO.Path.GetExtension(args[0]) != "" && ucConvertVideo.stdFileFilter.Contains(System.IO.Path.GetExtension(args[0]).ToLower()))
+            if (args.Length > 0 && System.IO.File.Exists(args[0]) && ucConvertVideo.IsVideoExtension(System.IO.Path.GetExtension(args[0])))
                 ucConvertVideo.OpenCmdFile(args[0]);
         }
 
@@ -295,7 +295,7 @@ namespace VideoBooster
                     // The argument is kept only if the file exists and its lower-case extension is
                     // not empty and in stdFileFilter. An invalid path makes FileInfo throw; the
                     // catch swallows it and cmdInputFile stays null.
-                    if (file.Exists && file.Extension != "" && ucConvertVideo.stdFileFilter.Contains(file.Extension.ToLower()))
+                    if (file.Exists && ucConvertVideo.IsVideoExtension(file.Extension))
                     {
                         cmdInputFile = str;
                     }

@@ -319,6 +319,14 @@ namespace VideoBooster
         }
 
         /// <summary>
+        /// True when an extension such as ".mp4" is not empty and its lower case is in stdFileFilter.
+        /// </summary>
+        public bool IsVideoExtension(string sExt)
+        {
+            return sExt != "" && stdFileFilter.Contains(sExt.ToLower());
+        }
+
+        /// <summary>
         /// Opens a video file with default settings (e.g. for context-menu flyout).
         /// </summary>
         public void OpenCmdFile(string path)
@@ -505,7 +513,7 @@ namespace VideoBooster
                 string sExt = fileInfoItem.Extension;
                 // FileInfo.Extension includes the dot, for example ".mp4", and is matched as a
                 // substring of the filter text. A file without an extension is skipped.
-                if (sExt != "" && stdFileFilter.Contains(sExt.ToLower()))
+                if (IsVideoExtension(sExt))
                 {
                     VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(fileInfoItem.FullName);
                     if (new_photoitem != null)
