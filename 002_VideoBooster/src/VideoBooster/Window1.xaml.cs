@@ -312,6 +312,7 @@ namespace VideoBooster
                 obj = regKeyUserAppData.GetValue("InstallVersion");
                 if (obj != null)
                     sAPPINSTALL_VERSION = obj.ToString();
+                regKeyUserAppData.Close();
             }
             // A missing key, a missing value or an empty value all fall back to the assembly
             // version, for example 1.2.3.4.
@@ -623,7 +624,10 @@ namespace VideoBooster
             {
                 ucConvertVideo.btnStartCurrentConvert_Click(null, null);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(ex.Message);
+            }
         }
 
         // Start the batch processing mode
@@ -706,6 +710,11 @@ namespace VideoBooster
             {
                 sHelpURL = null;
             }
+            finally
+            {
+                if (myRegKeyUser != null)
+                    myRegKeyUser.Close();
+            }
 
             System.Diagnostics.Process proc = new System.Diagnostics.Process();
             string sHelpDIR = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "help");
@@ -731,8 +740,10 @@ namespace VideoBooster
             if (sHelpURL == null)
                 sHelpURL = sHelpFN; // Color app help (standard)
 
-            // Show message box if no help file exists...
-            if (System.IO.File.Exists(sHelpURL) == false)
+            // Show message box if no help file exists; a web address is handed to the shell as it is
+            Uri uriHelp;
+            bool bWebURL = Uri.TryCreate(sHelpURL, UriKind.Absolute, out uriHelp) && (uriHelp.Scheme == Uri.UriSchemeHttp || uriHelp.Scheme == Uri.UriSchemeHttps);
+            if (!bWebURL && System.IO.File.Exists(sHelpURL) == false)
             {
                 System.Windows.MessageBox.Show(Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_MSG_T0_FILE_NOT_FOUND"));
                 return;

@@ -95,6 +95,7 @@ namespace VideoBooster
                 NewProcess.Start();
             }
             catch { }
+            NewProcess.Dispose();
         }
     }
 }

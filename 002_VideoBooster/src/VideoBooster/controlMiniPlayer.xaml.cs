@@ -274,8 +274,8 @@ namespace VideoBooster
                         // Show title
                         contTitel.Content = title;
 
-                        // The flag is set only after Open has succeeded. If any earlier step
-                        // throws, the flag keeps its previous value.
+                        // The flag is set only after Open has succeeded. If any step throws,
+                        // the catch clears it.
                         bMediaLoaded = true;
 
                         double dDuration;
@@ -378,6 +378,8 @@ namespace VideoBooster
                 }
                 catch (Exception)
                 {
+                    // Nothing is loaded when opening failed
+                    bMediaLoaded = false;
                 }
                 return;
 
@@ -460,12 +462,15 @@ namespace VideoBooster
             int iBufferLength, iBmpWidth, iBmpHeight, iBmpStride, lDepth, iBmp;
             // -1 marks every value as unset until GetSnapshotInfo fills it.
             iBufferLength = iBmpWidth = iBmpHeight = iBmpStride = lDepth = iBmp = -1;
+            System.Drawing.Bitmap bitMapTemp = null;
 
             try
             {
                 oPlayer.GetSnapshotInfo(out iBufferLength, out iBmpWidth, out iBmpHeight, out iBmpStride, out lDepth, out iBmp);
 
-                IntPtr pBuffer = Marshal.AllocHGlobal(iBufferLength);
+                // The player writes into the bitmap's own pixel memory below, so no buffer is
+                // allocated here.
+                IntPtr pBuffer = IntPtr.Zero;
 
                 System.Drawing.Imaging.PixelFormat pixelFormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
                 // Only depths 15, 16, 24 and 32 are mapped. Depth 15 is 5-5-5 and depth 16 is
@@ -501,7 +506,7 @@ namespace VideoBooster
                             return;
                         }
                 }
-                System.Drawing.Bitmap bitMapTemp = new System.Drawing.Bitmap(iBmpWidth, iBmpHeight, pixelFormat);
+                bitMapTemp = new System.Drawing.Bitmap(iBmpWidth, iBmpHeight, pixelFormat);
 
                 // Lock the bits of a bitmap image
 
@@ -523,6 +528,11 @@ namespace VideoBooster
             }
             catch
             {
+            }
+            finally
+            {
+                if (bitMapTemp != null)
+                    bitMapTemp.Dispose();
             }
             return;
 

@@ -202,9 +202,11 @@ namespace VideoBooster
                 // OpenSubKey returns null when the key does not exist, and a missing value cannot
                 // be unboxed to int; either case lands in the catch and leaves the option
                 // unchecked.
-                RegistryKey regKey = Registry.CurrentUser.OpenSubKey(appKey);
-                int value = (int)regKey.GetValue("UseSubfolder");
-                checkBox_RecurseSubdirectories.IsChecked = mainWindow.IntToBool(value);
+                using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(appKey))
+                {
+                    int value = (int)regKey.GetValue("UseSubfolder");
+                    checkBox_RecurseSubdirectories.IsChecked = mainWindow.IntToBool(value);
+                }
             }
             catch
             {
@@ -217,10 +219,12 @@ namespace VideoBooster
             try
             {
                 string appKey = mainWindow.g_sAppRegKey + "\\Settings";
-                RegistryKey regKey = Registry.CurrentUser.CreateSubKey(appKey);
-                // The (bool) cast throws if IsChecked is null; any failure is swallowed, leaving
-                // the previously stored value.
-                regKey.SetValue("UseSubfolder", mainWindow.BoolToInt( (bool)checkBox_RecurseSubdirectories.IsChecked), RegistryValueKind.DWord);
+                using (RegistryKey regKey = Registry.CurrentUser.CreateSubKey(appKey))
+                {
+                    // The (bool) cast throws if IsChecked is null; any failure is swallowed, leaving
+                    // the previously stored value.
+                    regKey.SetValue("UseSubfolder", mainWindow.BoolToInt( (bool)checkBox_RecurseSubdirectories.IsChecked), RegistryValueKind.DWord);
+                }
             }
             catch
             {

@@ -170,11 +170,13 @@ namespace VideoBooster
 
                 // OpenSubKey returns null when the key is missing. The cast of a missing value
                 // also throws. Either way the catch applies the defaults of 100 and auto color on.
-                RegistryKey rkUserSettings = Registry.CurrentUser.OpenSubKey(sUser_regpath);
-                int iQuality = (int)rkUserSettings.GetValue("Enhance");
-                qualitySlider.Value = iQuality;
-                int iAutoColor = (int)rkUserSettings.GetValue("AutoColor");
-                mainWindow.checkBox_MenuAutoColor.IsChecked = mainWindow.IntToBool(iAutoColor);
+                using (RegistryKey rkUserSettings = Registry.CurrentUser.OpenSubKey(sUser_regpath))
+                {
+                    int iQuality = (int)rkUserSettings.GetValue("Enhance");
+                    qualitySlider.Value = iQuality;
+                    int iAutoColor = (int)rkUserSettings.GetValue("AutoColor");
+                    mainWindow.checkBox_MenuAutoColor.IsChecked = mainWindow.IntToBool(iAutoColor);
+                }
             }
             catch
             {
@@ -215,11 +217,13 @@ namespace VideoBooster
 
                 // CreateSubKey opens the key for writing, or creates it on the first run. Values
                 // are written as DWORDs to match the int casts in InitControl.
-                RegistryKey rkUserSettings = Registry.CurrentUser.CreateSubKey(sUser_regpath);
-                rkUserSettings.SetValue("Enhance", (int)qualitySlider.Value, RegistryValueKind.DWord);
+                using (RegistryKey rkUserSettings = Registry.CurrentUser.CreateSubKey(sUser_regpath))
+                {
+                    rkUserSettings.SetValue("Enhance", (int)qualitySlider.Value, RegistryValueKind.DWord);
 
-                bool bAutoColor = mainWindow.checkBox_MenuAutoColor.IsChecked.Value;
-                rkUserSettings.SetValue("AutoColor", mainWindow.BoolToInt(bAutoColor), RegistryValueKind.DWord);
+                    bool bAutoColor = mainWindow.checkBox_MenuAutoColor.IsChecked.Value;
+                    rkUserSettings.SetValue("AutoColor", mainWindow.BoolToInt(bAutoColor), RegistryValueKind.DWord);
+                }
             }
             catch
             {
@@ -319,11 +323,12 @@ namespace VideoBooster
         }
 
         /// <summary>
-        /// True when an extension such as ".mp4" is not empty and its lower case is in stdFileFilter.
+        /// True when an extension such as ".mp4" is not empty and its lower case is one of the
+        /// patterns in stdFileFilter ("*.mp4"); a part such as ".m" or ".mp" does not match.
         /// </summary>
         public bool IsVideoExtension(string sExt)
         {
-            return sExt != "" && stdFileFilter.Contains(sExt.ToLower());
+            return sExt != "" && Array.IndexOf(stdFileFilter.Split('|')[1].Split(';'), "*" + sExt.ToLower()) >= 0;
         }
 
         /// <summary>
@@ -377,9 +382,9 @@ namespace VideoBooster
                 int i = sExt.LastIndexOf(".");
 
                 sExt = sExt.Remove(0, i + 1);
-                // A dropped file is accepted when its lower-cased extension occurs anywhere in the
-                // filter text. Only the first dropped file is used.
-                if (!stdFileFilter.Contains(sExt.ToLower()))
+                // A dropped file is accepted when its extension is one of the filter's patterns.
+                // Only the first dropped file is used.
+                if (!IsVideoExtension("." + sExt))
                 {
                     return;
                 }
@@ -511,8 +516,8 @@ namespace VideoBooster
             foreach (System.IO.FileInfo fileInfoItem in allFileInfos)
             {
                 string sExt = fileInfoItem.Extension;
-                // FileInfo.Extension includes the dot, for example ".mp4", and is matched as a
-                // substring of the filter text. A file without an extension is skipped.
+                // FileInfo.Extension includes the dot, for example ".mp4", and must be one of the
+                // filter's patterns. A file without an extension is skipped.
                 if (IsVideoExtension(sExt))
                 {
                     VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(fileInfoItem.FullName);
@@ -889,6 +894,8 @@ namespace VideoBooster
             }
             catch
             {
+                // No stop event follows a failed start, so the run ends here as it would on stop
+                OnConvertStop();
             }
         }
 
@@ -1055,6 +1062,8 @@ namespace VideoBooster
                 }
                 catch
                 {
+                    // No stop event follows a failed start, so the batch goes on with the next file
+                    OnConvertStop();
                 }
             }
             else

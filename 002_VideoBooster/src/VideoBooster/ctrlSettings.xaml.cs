@@ -110,6 +110,7 @@ namespace VideoBooster
             {
 
             }
+            regKey.Close();
             // Falls back to the Documents folder when the saved path is empty or no longer exists.
             // Unlike paths from the browse dialog, this one has no trailing backslash.
             if ((String.IsNullOrEmpty(TextboxConvertPath.Text)) || (!Directory.Exists(TextboxConvertPath.Text)))
@@ -310,6 +311,7 @@ namespace VideoBooster
             // Stored exactly as shown, including the trailing backslash added by the browse
             // dialog.
             regKey.SetValue("TargetPath", TextboxConvertPath.Text);
+            regKey.Close();
         }
         #endregion
 
