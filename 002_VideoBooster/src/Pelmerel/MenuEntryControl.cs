@@ -58,8 +58,7 @@ namespace Pelmerel
         /// </summary>
         private void MenuItem_Clicked(object sender, MouseButtonEventArgs e)
         {
-            AshInet2Api.AinetResult result;
-            result = (AshInet2Api.AinetResult)AshInet2Api.ainet_ProcessMenuItem(
+            AshInet2Api.AinetResult result = (AshInet2Api.AinetResult)AshInet2Api.ainet_ProcessMenuItem(
                 new WindowInteropHelper(Application.Current.MainWindow).Handle,
                 this.menuID);
 

@@ -409,12 +409,9 @@ namespace VideoBooster
             // The controls close before ainet_Shutdown, which must be the last PelmerelInet2 call.
             CloseControls();
 
-            WindowInteropHelper helper = new WindowInteropHelper(this);
-            IntPtr hwnd = helper.Handle;
-
             // shut down PelmerelInet2
             // IMPORTANT: must be called when all other PelmerelInet2 functions have been called 
-            Brivelin.CyUtil.Win32.AshInet2Api.ainet_Shutdown(hwnd);
+            Brivelin.CyUtil.Win32.AshInet2Api.ainet_Shutdown(Handle);
         }
 
         // Window Size Changed Event

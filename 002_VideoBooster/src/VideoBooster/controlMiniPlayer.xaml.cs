@@ -247,8 +247,7 @@ namespace VideoBooster
                             EBEProcessingFilterType eEffectSessionFilterType;
                             pEffectZone1Session.GetID(out eEffectSessionFilterType);
 
-                            IHDX4MCFVideoRotarorSettings pRotationSettings;
-                            pRotationSettings = (IHDX4MCFVideoRotarorSettings)pEffectZone1Session;
+                            IHDX4MCFVideoRotarorSettings pRotationSettings = (IHDX4MCFVideoRotarorSettings)pEffectZone1Session;
                             // Only these six angles choose a rotation mode. -90 and 270 both map
                             // to mode 270, and ±180 maps to mode 180.
                             if ((iAngle == 90) || (iAngle == -270))
@@ -339,8 +338,7 @@ namespace VideoBooster
                             EBEProcessingFilterType eEffectSessionFilterType;
                             pEffectZone1Session.GetID(out eEffectSessionFilterType);
 
-                            IHDX4MCFVideoRotarorSettings pRotationSettings;
-                            pRotationSettings = (IHDX4MCFVideoRotarorSettings)pEffectZone1Session;
+                            IHDX4MCFVideoRotarorSettings pRotationSettings = (IHDX4MCFVideoRotarorSettings)pEffectZone1Session;
                             if ((iAngle == 90) || (iAngle == -270))
                                 pRotationSettings.SetRotationMode(EBEPFRotationMode.EBEPFRotationMode90, EBEPFRotationPlacingMode.EBEPFRotationPlacingModeStretch);
                             if ((iAngle == -90) || (iAngle == 270))
@@ -468,10 +466,6 @@ namespace VideoBooster
             {
                 oPlayer.GetSnapshotInfo(out iBufferLength, out iBmpWidth, out iBmpHeight, out iBmpStride, out lDepth, out iBmp);
 
-                // The player writes into the bitmap's own pixel memory below, so no buffer is
-                // allocated here.
-                IntPtr pBuffer = IntPtr.Zero;
-
                 System.Drawing.Imaging.PixelFormat pixelFormat = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
                 // Only depths 15, 16, 24 and 32 are mapped. Depth 15 is 5-5-5 and depth 16 is
                 // 5-6-5. Any other depth returns without writing a file.
@@ -516,15 +510,13 @@ namespace VideoBooster
                 // The destination is the bitmap's own locked pixel memory, so the player writes
                 // the frame straight into the bitmap. It must stay between LockBits and
                 // UnlockBits.
-                pBuffer = bmpPixels.Scan0;
                 // Width, height and stride come from the locked data, so the player fills rows
                 // using the bitmap's real stride, which may include row padding.
-                oPlayer.GetSnapshot(pBuffer.ToInt32(), (int)(bmpPixels.Width), (int)(bmpPixels.Height), (int)bmpPixels.Stride);
+                oPlayer.GetSnapshot(bmpPixels.Scan0.ToInt32(), bmpPixels.Width, bmpPixels.Height, bmpPixels.Stride);
                 bitMapTemp.UnlockBits(bmpPixels);
 
-                string sFilename = output;
                 // The image is always encoded as JPEG, whatever extension the output path carries.
-                bitMapTemp.Save(sFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                bitMapTemp.Save(output, System.Drawing.Imaging.ImageFormat.Jpeg);
             }
             catch
             {
@@ -646,7 +638,7 @@ public void PlayerSetVolume(int vol)
 {
     // Math.Log is the natural logarithm and vol is a percentage, so vol 100 gives 0, and vol 50
     // gives 10 * ln(0.5) ≈ -6.93, which is sent as -693.
-    double db = 10 * Math.Log((double)(((double)vol) / 100.0));
+    double db = 10 * Math.Log(vol / 100.0);
     // vol 0 makes the logarithm negative infinity. This floor turns it into -100, which is sent as
     // -10000.
     if (db < -100)

@@ -477,8 +477,7 @@ namespace VideoBooster
             if (strLast != @"\")
                 sPath += "\\";
 
-            bool bRecursive = false;
-            bRecursive = mainWindow.ucBatchProcessing.checkBox_RecurseSubdirectories.IsChecked.Value;
+            bool bRecursive = mainWindow.ucBatchProcessing.checkBox_RecurseSubdirectories.IsChecked.Value;
 
             System.IO.DirectoryInfo selFolderDir = new System.IO.DirectoryInfo(sPath);
             if (!selFolderDir.Exists)
@@ -730,16 +729,15 @@ namespace VideoBooster
 
             // A format must be selected: SelectedIndex -1 would throw here. The item's Tag holds
             // the path of the profile XML.
-            object oFormat = mainWindow.ucSettings.comboFormat.Items[mainWindow.ucSettings.comboFormat.SelectedIndex] as ComboBoxItem;
-            string sPath = (string)(oFormat as ComboBoxItem).Tag;
+            ComboBoxItem oFormat = mainWindow.ucSettings.comboFormat.Items[mainWindow.ucSettings.comboFormat.SelectedIndex] as ComboBoxItem;
+            string sPath = (string)oFormat.Tag;
             new_doc.Load(sPath);
             System.Xml.XmlElement root = new_doc.DocumentElement;
 
-            string sExt = null;
             // The profile must contain m_CmFile/sFileExt with a defValue attribute, or node is
             // null. The whole XML text is then passed to the converter as g_sProfile.
             XmlNode node = root.SelectSingleNode(@"m_CmFile/sFileExt/@defValue");
-            sExt = node.Value;
+            string sExt = node.Value;
 
             g_sProfile = new_doc.InnerXml;
             g_sExtension = sExt;
@@ -750,14 +748,13 @@ namespace VideoBooster
             g_sProfile = "";
             XmlDocument new_doc = new XmlDocument();
 
-            object oFormat = mainWindow.ucBatchProcessing.comboFormat.Items[mainWindow.ucBatchProcessing.comboFormat.SelectedIndex] as ComboBoxItem;
-            string sPath = (string)(oFormat as ComboBoxItem).Tag;
+            ComboBoxItem oFormat = mainWindow.ucBatchProcessing.comboFormat.Items[mainWindow.ucBatchProcessing.comboFormat.SelectedIndex] as ComboBoxItem;
+            string sPath = (string)oFormat.Tag;
             new_doc.Load(sPath);
             System.Xml.XmlElement root = new_doc.DocumentElement;
             
-            string sExt = null;
             XmlNode node = root.SelectSingleNode(@"m_CmFile/sFileExt/@defValue");
-            sExt = node.Value;
+            string sExt = node.Value;
 
             g_sProfile = new_doc.InnerXml;
             g_sExtension = sExt;
@@ -1230,7 +1227,7 @@ namespace VideoBooster
             // finished file adds 100. For example, with 3 files and the second at 40 percent,
             // Maximum is 300 and Value is 100 + 40 = 140.
             progConvertAll.Maximum = iSelectedAll * 100;
-            progConvertAll.Value = (int)((iSelectedCur - 1) * 100 + iProgressValue);
+            progConvertAll.Value = (iSelectedCur - 1) * 100 + iProgressValue;
 
             // This turns the overall value back into a percentage. In the example above, 140 / 3
             // gives 46, because integer division truncates. iSelectedAll is always at least 1
