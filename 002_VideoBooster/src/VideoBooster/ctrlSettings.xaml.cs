@@ -285,21 +285,21 @@ namespace VideoBooster
 
             // Each option is stored as its own 0/1 flag and InitControl restores them
             // independently, so all three are written every time.
-            if ((radioAddNumber.IsChecked == true) && (radioAddNumber.IsChecked == true))
+            if (radioAddNumber.IsChecked == true)
             {
                 regKey.SetValue("AddNumber", 1, RegistryValueKind.DWord);
             }
             else
                 regKey.SetValue("AddNumber", 0, RegistryValueKind.DWord);
 
-            if ((radioAddCustom.IsChecked == true) && (radioAddCustom.IsChecked == true))
+            if (radioAddCustom.IsChecked == true)
             {
                 regKey.SetValue("AddCustom", 1, RegistryValueKind.DWord);
             }
             else
                 regKey.SetValue("AddCustom", 0, RegistryValueKind.DWord);
 
-            if ((radioKeepName.IsChecked == true) && (radioKeepName.IsChecked == true))
+            if (radioKeepName.IsChecked == true)
             {
                 regKey.SetValue("KeepName", 1, RegistryValueKind.DWord);
             }
