@@ -336,8 +336,7 @@ namespace VideoBooster
         /// </summary>
         public void OpenCmdFile(string path)
         {
-            VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(path);
-            singleConvertItem = new_photoitem;
+            singleConvertItem = getVideoItem(path);
             LoadPreview();
         }
 
@@ -364,9 +363,7 @@ namespace VideoBooster
 
             string newFilename = fdlgOpenFiles.FileName;
             gridBack.Visibility = System.Windows.Visibility.Hidden;
-            VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(newFilename);
-
-            singleConvertItem = new_photoitem;
+            singleConvertItem = getVideoItem(newFilename);
 
             LoadPreview();
         }
@@ -389,9 +386,7 @@ namespace VideoBooster
                     return;
                 }
                 gridBack.Visibility = System.Windows.Visibility.Hidden;
-                VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(newFilename);
-
-                singleConvertItem = new_photoitem;
+                singleConvertItem = getVideoItem(newFilename);
 
                 LoadPreview();
             }
@@ -434,10 +429,10 @@ namespace VideoBooster
             {
                 string new_filename = fdlgOpenFiles.FileNames[i];
 
-                VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(new_filename);
-                if (new_photoitem != null)
+                VideoFileListData.VideoFileListItem new_videoitem = getVideoItem(new_filename);
+                if (new_videoitem != null)
                 {
-                    (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Add(new_photoitem);
+                    (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Add(new_videoitem);
                 }
 
             }
@@ -519,10 +514,10 @@ namespace VideoBooster
                 // filter's patterns. A file without an extension is skipped.
                 if (IsVideoExtension(sExt))
                 {
-                    VideoFileListData.VideoFileListItem new_photoitem = getVideoItem(fileInfoItem.FullName);
-                    if (new_photoitem != null)
+                    VideoFileListData.VideoFileListItem new_videoitem = getVideoItem(fileInfoItem.FullName);
+                    if (new_videoitem != null)
                     {
-                        (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Add(new_photoitem);
+                        (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Add(new_videoitem);
                     }
                 }
             }
@@ -565,9 +560,7 @@ namespace VideoBooster
             if (singleConvertItem == null)
                 return;
 
-            VideoFileListData.VideoFileListItem new_photoitem = singleConvertItem;
-
-            wndVideoInformation new_window = new wndVideoInformation(new_photoitem);
+            wndVideoInformation new_window = new wndVideoInformation(singleConvertItem);
             new_window.Owner = mainWindow;
             new_window.Closed += new EventHandler(photoinfo_Closed);
 
@@ -602,15 +595,13 @@ namespace VideoBooster
         /// </summary>
         public void btnEditRotateLeft_Click(object sender, RoutedEventArgs e)
         {
-            VideoFileListData.VideoFileListItem new_VIDEOITEM = singleConvertItem;
-
-            int iAngle = new_VIDEOITEM.Angle;
+            int iAngle = singleConvertItem.Angle;
             iAngle = iAngle - 90;
             // Subtracting 90 from 0 wraps around to 270, so Angle stays in 0, 90, 180 and 270.
             if (iAngle < 0)
                 iAngle = 360 + iAngle;
 
-            new_VIDEOITEM.Angle = iAngle;
+            singleConvertItem.Angle = iAngle;
 
             string sLabel = "";
             // 90 is labelled "+90" and 270 is labelled "-90". Other angles show their number, for
@@ -622,7 +613,7 @@ namespace VideoBooster
             else
                 sLabel = iAngle.ToString();
 
-            new_VIDEOITEM.AngleString = sLabel + "°";
+            singleConvertItem.AngleString = sLabel + "°";
 
             EnhancePreview(false);
         }
@@ -631,16 +622,14 @@ namespace VideoBooster
         /// </summary>
         public void btnEditRotateRight_Click(object sender, RoutedEventArgs e)
         {
-            VideoFileListData.VideoFileListItem new_VIDEOITEM = singleConvertItem;
-
-            int iAngle = new_VIDEOITEM.Angle;
+            int iAngle = singleConvertItem.Angle;
             iAngle = iAngle + 90;
             // Adding 90 to 270 gives 360, which becomes 0. Setting 0 directly is enough because
             // Angle only moves in steps of 90.
             if (iAngle >= 360)
                 iAngle = 0;
 
-            new_VIDEOITEM.Angle = iAngle;
+            singleConvertItem.Angle = iAngle;
 
             string sLabel = "";
             if (iAngle == 90)
@@ -650,7 +639,7 @@ namespace VideoBooster
             else
                 sLabel = iAngle.ToString();
 
-            new_VIDEOITEM.AngleString = sLabel + "°";
+            singleConvertItem.AngleString = sLabel + "°";
 
             EnhancePreview(false);
         }
@@ -677,8 +666,6 @@ namespace VideoBooster
             if (singleConvertItem == null)
                 return;
 
-            VideoFileListData.VideoFileListItem new_photoitem = singleConvertItem;
-
             bool bEnhance = true;
             int iQuality = (int)qualitySlider.Value;
             
@@ -698,11 +685,11 @@ namespace VideoBooster
             if (!System.IO.File.Exists(sPreview))
                 throw new Ralbevel.Exceptions.MissingComponentException(sPreview);
 
-            ctrlPreviewPlayer.miniPlayer_OpenFile(new_photoitem.FileName, new_photoitem.FileLink, bEnhance, iQuality, bAutoColor, new_photoitem.Angle, sPreview);
+            ctrlPreviewPlayer.miniPlayer_OpenFile(singleConvertItem.FileName, singleConvertItem.FileLink, bEnhance, iQuality, bAutoColor, singleConvertItem.Angle, sPreview);
             // The original player gets the same angle but no enhancement, quality 0 and no auto
             // color. Both panes therefore show the same orientation and differ only by the
             // enhancement.
-            ctrlOriginalPlayer.miniPlayer_OpenFile(new_photoitem.FileName, new_photoitem.FileLink, false, 0, false, new_photoitem.Angle, sPreview);
+            ctrlOriginalPlayer.miniPlayer_OpenFile(singleConvertItem.FileName, singleConvertItem.FileLink, false, 0, false, singleConvertItem.Angle, sPreview);
 
             // set old position
             if (!bNewFile)
@@ -845,8 +832,6 @@ namespace VideoBooster
             // ConvertFileList instead of picking an item from the batch list.
             bConvertSingle = true;
 
-            VideoFileListData.VideoFileListItem new_photoitem = singleConvertItem;
-
             SetSingleProfile();
 
             bool bAutoCorrect = true;
@@ -871,19 +856,19 @@ namespace VideoBooster
                 sLabel = sLabel.Replace(@"|", "");
             }
 
-            string sTargetFileName = new_photoitem.FileName;
+            string sTargetFileName = singleConvertItem.FileName;
             if (sLabel != null)
-                sTargetFileName = new_photoitem.FileName + sLabel;
+                sTargetFileName = singleConvertItem.FileName + sLabel;
 
             string sPath = mainWindow.ucSettings.TextboxConvertPath.Text;
-            cEncoder.AddVideoFile(new_photoitem.FileLink,
+            cEncoder.AddVideoFile(singleConvertItem.FileLink,
                            sTargetFileName,
                            sPath,
                            g_sExtension, g_sProfile,
-                           new_photoitem.dCutStartPosition, new_photoitem.dCutStopPosition,
+                           singleConvertItem.dCutStartPosition, singleConvertItem.dCutStopPosition,
                            bAutoCorrect,
                            iQuality, bAutoColor,
-                           new_photoitem.Angle,
+                           singleConvertItem.Angle,
                            false, 0, false, 0, 0, 0, false);
             try
             {
@@ -1003,7 +988,7 @@ namespace VideoBooster
             if ((listViewVideoFiles.Items.Count > iCurConvertIndex) && (bConvertCanceled == false) && (bConvertSingle == false))
             {
 
-                VideoFileListData.VideoFileListItem new_photoitem = (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>)[iCurConvertIndex];
+                VideoFileListData.VideoFileListItem new_videoitem = (listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>)[iCurConvertIndex];
 
                 
                 // The profile and extension are reloaded from the batch format combo for every
@@ -1032,21 +1017,21 @@ namespace VideoBooster
                     sLabel = sLabel.Replace(@"|", "");
                 }
 
-                string sTargetFileName = new_photoitem.FileName;
+                string sTargetFileName = new_videoitem.FileName;
 
                 if (sLabel != null)
-                    sTargetFileName = new_photoitem.FileName + sLabel;
+                    sTargetFileName = new_videoitem.FileName + sLabel;
 
                 string sPath = mainWindow.ucBatchProcessing.TextboxConvertPath.Text;
 
-                cEncoder.AddVideoFile(new_photoitem.FileLink,
+                cEncoder.AddVideoFile(new_videoitem.FileLink,
                                sTargetFileName,
                                sPath,
                                g_sExtension, g_sProfile,
-                               new_photoitem.dCutStartPosition, new_photoitem.dCutStopPosition,
+                               new_videoitem.dCutStartPosition, new_videoitem.dCutStopPosition,
                                bAutoCorrect,
                                iQuality, bAutoColor,
-                               new_photoitem.Angle,
+                               new_videoitem.Angle,
                                false, 0, false, 0, 0, 0, false);
 
                 // The counter is raised before Run, so during conversion it is 1-based. That
@@ -1395,9 +1380,8 @@ namespace VideoBooster
                 return;
             }
 
-            VideoFileListData.VideoFileListItem new_VIDEOITEM = singleConvertItem;
-            new_VIDEOITEM.dCutStopPosition = dStopPosition;
-            new_VIDEOITEM.dCutStartPosition = dStartPosition;
+            singleConvertItem.dCutStopPosition = dStopPosition;
+            singleConvertItem.dCutStartPosition = dStartPosition;
         }
 
         private void btnCancelCut_Click(object sender, RoutedEventArgs e)
@@ -1410,9 +1394,8 @@ namespace VideoBooster
             dStopPosition = 0;
             dDuration = 0;
 
-            VideoFileListData.VideoFileListItem new_VIDEOITEM = singleConvertItem;
-            new_VIDEOITEM.dCutStopPosition = 0;
-            new_VIDEOITEM.dCutStartPosition = 0;
+            singleConvertItem.dCutStopPosition = 0;
+            singleConvertItem.dCutStartPosition = 0;
 
             CutMarkersHide();
         }
