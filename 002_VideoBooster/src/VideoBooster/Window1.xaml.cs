@@ -648,7 +648,7 @@ namespace VideoBooster
         {
             try
             {
-                ucConvertVideo.menuPhotoInformation_Click(null, null);
+                ucConvertVideo.menuVideoInformation_Click(null, null);
             }
             catch { }
         }

@@ -110,7 +110,7 @@ namespace VideoBooster
         {
             // Files and the batch list live in ucConvertVideo; these buttons forward to its
             // handlers with null sender and args.
-            mainWindow.ucConvertVideo.btnAddPhotos_Click(null, null);
+            mainWindow.ucConvertVideo.btnAddVideos_Click(null, null);
         }
         private void button_AddFolder_Click(object sender, RoutedEventArgs e)
         {

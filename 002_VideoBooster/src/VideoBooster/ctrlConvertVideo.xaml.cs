@@ -394,7 +394,7 @@ namespace VideoBooster
         /// <summary>
         /// Opens one or multiple videos and add's them to the batch list.
         /// </summary>
-        public void btnAddPhotos_Click(object sender, RoutedEventArgs e)
+        public void btnAddVideos_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog fdlgOpenFiles = new System.Windows.Forms.OpenFileDialog();
             fdlgOpenFiles.Filter = stdFileFilter;
@@ -555,21 +555,21 @@ namespace VideoBooster
         /// <summary>
         /// Opens the video information window.
         /// </summary>
-        public void menuPhotoInformation_Click(object sender, RoutedEventArgs e)
+        public void menuVideoInformation_Click(object sender, RoutedEventArgs e)
         {
             if (singleConvertItem == null)
                 return;
 
             wndVideoInformation new_window = new wndVideoInformation(singleConvertItem);
             new_window.Owner = mainWindow;
-            new_window.Closed += new EventHandler(photoinfo_Closed);
+            new_window.Closed += new EventHandler(videoinfo_Closed);
 
             // The main window is faded while the modal information dialog is open, and
-            // photoinfo_Closed restores it.
+            // videoinfo_Closed restores it.
             mainWindow.fadeOutMain(true);
             new_window.ShowDialog();
         }
-        private void photoinfo_Closed(object sender, EventArgs e)
+        private void videoinfo_Closed(object sender, EventArgs e)
         {
             mainWindow.fadeOutMain(false);
         }
@@ -675,7 +675,7 @@ namespace VideoBooster
             ctrlPreviewPlayer.GetState();
             // The position is read before the players are reopened, so a change of quality, auto
             // color or angle resumes at the same point. A new file starts at 0 instead.
-            double iCurPosition = ctrlPreviewPlayer.GetCurrentPosistion();
+            double dCurPosition = ctrlPreviewPlayer.GetCurrentPosistion();
 
             // load preview
             string sPreview = Ralbevel.ApplicationUtils.AppHelper.Instance.GetCommonProgramDataFolder("Profiles\\Video", false);
@@ -694,8 +694,8 @@ namespace VideoBooster
             // set old position
             if (!bNewFile)
             {
-                ctrlPreviewPlayer.SetCurrentPosistion(iCurPosition);
-                ctrlOriginalPlayer.SetCurrentPosistion(iCurPosition);
+                ctrlPreviewPlayer.SetCurrentPosistion(dCurPosition);
+                ctrlOriginalPlayer.SetCurrentPosistion(dCurPosition);
             }
 
             // if 'new file' start at position 0
@@ -705,7 +705,7 @@ namespace VideoBooster
             }
             else
             {
-                slider.Value = iCurPosition;
+                slider.Value = dCurPosition;
             }
         }
 
