@@ -205,18 +205,18 @@ namespace VideoBooster
                         // Select conversion part, start 0, to the end of the file
                         job.SelectPart(0, -1);
                         IHDX4MediaConverterProcessorManager procManager = new HDX4MediaConverterProcessorManagerClass();
-                        IHDX4MediaConverterProcessorJob BE1500V_Processor;
-                        procManager.CreateProcessor(EBEProcessingStreamType.Video, out BE1500V_Processor);
+                        IHDX4MediaConverterProcessorJob videoProcessor;
+                        procManager.CreateProcessor(EBEProcessingStreamType.Video, out videoProcessor);
 
-                        IHDX4MediaConverterFilter BE1500F_fltFilter;
-                        procManager.CreateFilter(EBEProcessingFilterType.HDX4MCFVideoEnhancer, out BE1500F_fltFilter);
+                        IHDX4MediaConverterFilter enhanceFilter;
+                        procManager.CreateFilter(EBEProcessingFilterType.HDX4MCFVideoEnhancer, out enhanceFilter);
 
                         string strFilterName, strFilterDescription;
                         EBEProcessingFilterType eFilterType;
-                        BE1500F_fltFilter.GetDescription(out strFilterName, out strFilterDescription, out eFilterType);
+                        enhanceFilter.GetDescription(out strFilterName, out strFilterDescription, out eFilterType);
 
                         IHDX4MediaConverterFiltersSettingsZones pZonesCollection;
-                        BE1500F_fltFilter.GetSettingsZones(out pZonesCollection);
+                        enhanceFilter.GetSettingsZones(out pZonesCollection);
 
                         IHDX4MediaConverterFiltersSettings pZone1Session;
                         pZonesCollection.AddZone(0, 0, out pZone1Session);
@@ -228,7 +228,7 @@ namespace VideoBooster
                         IHDX4MCFVideoEnhancerSettings pEnhanceSettings = (IHDX4MCFVideoEnhancerSettings)pZone1Session;
                         pEnhanceSettings.SetAutoColorBalance(false);
                         pEnhanceSettings.SetEnhancementStrength(0);
-                        BE1500V_Processor.AddFilter(BE1500F_fltFilter);
+                        videoProcessor.AddFilter(enhanceFilter);
 
                         // Angle 0 adds no rotator, so the processor holds only the enhancer.
                         if (iAngle != 0)
@@ -257,10 +257,10 @@ namespace VideoBooster
                             if ((iAngle == -180) || (iAngle == 180))
                                 pRotationSettings.SetRotationMode(EBEPFRotationMode.EBEPFRotationMode180, EBEPFRotationPlacingMode.EBEPFRotationPlacingModeStretch);
 
-                            BE1500V_Processor.AddFilter(EffectFilter);
+                            videoProcessor.AddFilter(EffectFilter);
                         }
 
-                        job.AddVideoStream(0, EBEStreamIDType.EBEStreamIDTypeAuto, EBEStreamEditingMode.EBEStreamEditingModeKeep, BE1500V_Processor);
+                        job.AddVideoStream(0, EBEStreamIDType.EBEStreamIDTypeAuto, EBEStreamEditingMode.EBEStreamEditingModeKeep, videoProcessor);
 
                         string strNewXml;
                         // The player is opened with the job description returned by Get, not with
@@ -297,18 +297,18 @@ namespace VideoBooster
                         // Select conversion part, start 0, to the end of the file
                         job.SelectPart(0, -1);
                         IHDX4MediaConverterProcessorManager procManager = new HDX4MediaConverterProcessorManagerClass();
-                        IHDX4MediaConverterProcessorJob BE1500V_Processor;
-                        procManager.CreateProcessor(EBEProcessingStreamType.Video, out BE1500V_Processor);
+                        IHDX4MediaConverterProcessorJob videoProcessor;
+                        procManager.CreateProcessor(EBEProcessingStreamType.Video, out videoProcessor);
 
-                        IHDX4MediaConverterFilter BE1500F_fltFilter;
-                        procManager.CreateFilter(EBEProcessingFilterType.HDX4MCFVideoEnhancer, out BE1500F_fltFilter);
+                        IHDX4MediaConverterFilter enhanceFilter;
+                        procManager.CreateFilter(EBEProcessingFilterType.HDX4MCFVideoEnhancer, out enhanceFilter);
 
                         string strFilterName, strFilterDescription;
                         EBEProcessingFilterType eFilterType;
-                        BE1500F_fltFilter.GetDescription(out strFilterName, out strFilterDescription, out eFilterType);
+                        enhanceFilter.GetDescription(out strFilterName, out strFilterDescription, out eFilterType);
 
                         IHDX4MediaConverterFiltersSettingsZones pZonesCollection;
-                        BE1500F_fltFilter.GetSettingsZones(out pZonesCollection);
+                        enhanceFilter.GetSettingsZones(out pZonesCollection);
 
                         IHDX4MediaConverterFiltersSettings pZone1Session;
                         pZonesCollection.AddZone(0, 0, out pZone1Session);
@@ -320,7 +320,7 @@ namespace VideoBooster
                         // iEnhance must be zero or more. The cast to uint is unchecked, so -1
                         // would arrive as 4294967295.
                         pEnhanceSettings.SetEnhancementStrength((uint)iEnhance);
-                        BE1500V_Processor.AddFilter(BE1500F_fltFilter);
+                        videoProcessor.AddFilter(enhanceFilter);
 
                         if (iAngle != 0)
                         {
@@ -346,10 +346,10 @@ namespace VideoBooster
                             if ((iAngle == -180) || (iAngle == 180))
                                 pRotationSettings.SetRotationMode(EBEPFRotationMode.EBEPFRotationMode180, EBEPFRotationPlacingMode.EBEPFRotationPlacingModeStretch);
 
-                            BE1500V_Processor.AddFilter(EffectFilter);
+                            videoProcessor.AddFilter(EffectFilter);
                         }
 
-                        job.AddVideoStream(0, EBEStreamIDType.EBEStreamIDTypeAuto, EBEStreamEditingMode.EBEStreamEditingModeKeep, BE1500V_Processor);
+                        job.AddVideoStream(0, EBEStreamIDType.EBEStreamIDTypeAuto, EBEStreamEditingMode.EBEStreamEditingModeKeep, videoProcessor);
 
                         string strNewXml;
                         job.Get(out strNewXml);
